@@ -1,0 +1,99 @@
+using System;
+using System.Threading;
+using System.IO;
+
+namespace app 
+	{
+	/// <summary>
+	/// PackBuilder does threaded writing of packfiles
+	/// </summary>
+	public class PackBuilder
+	{
+		Pack pack;
+		public float progress = 0.0f;
+		private const int _READSIZE = 16384;
+		private byte[] signature = { 86, 51, 80, 65, 75, 0 };
+		private byte version = 1;
+
+		public PackBuilder( Pack p)
+		{
+			this.pack = p;
+		}
+
+		/// <summary>
+		/// Writes the header first, then streams each file in chunks of _READSIZE so progress can
+		/// be polled from another thread.
+		/// </summary>
+		public void WritePack(FileInfo _fi)
+		{
+			MemoryStream ms1 = new MemoryStream();
+			BinaryWriter w1 = new BinaryWriter(ms1);
+			FileStream fsNew = _fi.Create();
+			BinaryWriter w6 = new BinaryWriter(fsNew);
+			w6.Write(signature);
+			w6.Write(version);
+			w6.Write(pack.PackFiles.Count);
+			int cont = 0, ofs = 0, totalBytes = 0;
+			foreach(PackRec pr in pack.PackFiles)
+			{
+				FileInfo fi = new FileInfo(pr.Filename);
+				if(fi.Exists)
+				{
+					// Sizes are captured here; a file that grows before the copy loop will still
+					// be cut to this size.
+					pr.fsize = (int)fi.Length;
+					pr.fofs = ofs;
+					w1.Write(pr.FilenamePadded);
+					w1.Write(pr.fsize);
+					w1.Write(pr.fofs);
+					w1.Write((byte)pr.bExtractable);
+					w1.Write((byte)pr.bOverrides);
+					cont++;
+					ofs += pr.fsize;
+					totalBytes += pr.fsize;
+				}
+			}
+			w1.Close();
+			w6.Write(pack.EncryptHeader(ms1.ToArray()));
+			int bWritten = 0;
+			// Stops at the first missing file, leaving the stream open and a partial archive on
+			// disk.
+			for(int x = 0; x < pack.PackFiles.Count; x++)
+			{
+				PackRec pr = (PackRec)pack.PackFiles[x];
+				FileInfo fi = new FileInfo(pr.Filename);
+				if(!fi.Exists)
+				{
+					return;
+				}
+				FileStream fs = fi.OpenRead();
+				BinaryReader r = new BinaryReader(fs);
+				int tbRead = pr.fsize;
+				while(tbRead > 0)
+				{
+					if(tbRead > _READSIZE)
+					{
+						w6.Write(r.ReadBytes(_READSIZE));
+						tbRead -= _READSIZE;
+						bWritten += _READSIZE;
+					}
+					else
+					{
+						w6.Write(r.ReadBytes(tbRead));
+						bWritten += tbRead;
+						tbRead = 0;
+					}
+					// A pack whose files are all empty never enters this loop, so the division by
+					// a zero total is not reached.
+					progress = (float)bWritten / (float)totalBytes;
+					// Yields the time slice so the thread reading progress can run.
+					Thread.Sleep(0);
+				}
+				r.Close();
+				Thread.Sleep(0);
+			}
+			w6.Close();
+			pack.HasChanged = false;
+		}
+	}
+}
