@@ -116,9 +116,9 @@ namespace app
 				int fofs = r2.ReadInt32();
 				byte bExtractable = r2.ReadByte();
 				byte bOverrides = r2.ReadByte();
-				// The stored name is resolved against the process's current folder, not the
-				// archive's, and records that fail verifyPackfile are dropped silently.
-				pk.AddPackRec(name, bExtractable, bOverrides, fsize, fofs);
+				// The stored name is resolved against the archive's folder; records that fail
+				// verifyPackfile are dropped silently.
+				pk.AddPackRec(Path.Combine(fi.DirectoryName, name), bExtractable, bOverrides, fsize, fofs);
 
 				// loop
 				sz--;
@@ -158,14 +158,19 @@ namespace app
 			{
 				return false;
 			}
-			// Guards the Substring below from running past the end of a path shorter than the
-			// folder.
-			if(fi.FullName.Length < FileOnDisk.Directory.FullName.Length)
+			// Guards the Substring and the separator check below from running past the end of a
+			// path no longer than the folder.
+			if(fi.FullName.Length <= FileOnDisk.Directory.FullName.Length)
 			{
 				return false;
 			}
 			// it can only be in this packfile's directory, or a subdirectory
 			if(fi.FullName.Substring(0, FileOnDisk.Directory.FullName.Length).ToLower() != FileOnDisk.Directory.FullName.ToLower())
+			{
+				return false;
+			}
+			// a folder whose name only begins with this one's is not a subdirectory
+			if(!FileOnDisk.Directory.FullName.EndsWith(Path.DirectorySeparatorChar) && fi.FullName[FileOnDisk.Directory.FullName.Length] != Path.DirectorySeparatorChar)
 			{
 				return false;
 			}

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using app;
+using Xunit;
+
+namespace tests
+{
+	/// <summary>
+	/// The commands and the pack writers, on files made in a temporary folder that is not the current one
+	/// </summary>
+	public class AppTests : IDisposable
+	{
+		string dir = Directory.CreateTempSubdirectory().FullName;
+		string pack;
+
+		public AppTests()
+		{
+			pack = InPack("game.vpk");
+			Directory.CreateDirectory(InPack("sub"));
+			File.WriteAllText(InPack("a.txt"), "hello");
+			File.WriteAllText(InPack("sub/b.txt"), "sub file");
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
+		}
+
+		string InPack(string name)
+		{
+			return Path.Combine(dir, "d", name);
+		}
+
+		static int Run(out string output, params string[] args)
+		{
+			StringWriter sw = new StringWriter();
+			Console.SetOut(sw);
+			Console.SetError(sw);
+			int code = Program.Main(args);
+			output = sw.ToString();
+			return code;
+		}
+
+		[Fact]
+		public void NewThenListGivesNamesSizesAndFlagsBack()
+		{
+			Assert.Equal(0, Run(out _, "new", pack, "-x", InPack("a.txt"), "-o", InPack("sub/b.txt")));
+			Assert.Equal(0, Run(out string list, "list", pack));
+			Assert.Contains("0  a.txt  size 5  offset 0  extractable 1  overrides 0", list);
+			Assert.Contains("1  sub/b.txt  size 8  offset 5  extractable 1  overrides 1", list);
+			Assert.Contains("2 files, 13 bytes", list);
+		}
+
+		[Fact]
+		public void AddPutsFilesIntoTheArchive()
+		{
+			Run(out _, "new", pack, InPack("a.txt"));
+			Assert.Equal(0, Run(out _, "add", pack, "-o", InPack("sub/b.txt")));
+			Run(out string list, "list", pack);
+			Assert.Contains("1  sub/b.txt  size 8  offset 5  extractable 0  overrides 1", list);
+		}
+
+		[Fact]
+		public void RemoveRenumbersTheIds()
+		{
+			Run(out _, "new", pack, InPack("a.txt"), InPack("sub/b.txt"));
+			Assert.Equal(0, Run(out _, "remove", pack, "0"));
+			Run(out string list, "list", pack);
+			Assert.Contains("0  sub/b.txt  size 8  offset 0", list);
+			Assert.Contains("1 files, 8 bytes", list);
+		}
+
+		[Fact]
+		public void FilesOutsideThePacksFolderAreRefusedAndTheOthersGoIn()
+		{
+			string outside = Path.Combine(dir, "out.txt");
+			string sibling = Path.Combine(dir, "dx", "c.txt");
+			Directory.CreateDirectory(Path.GetDirectoryName(sibling));
+			File.WriteAllText(outside, "out");
+			File.WriteAllText(sibling, "sibling");
+			Assert.Equal(0, Run(out string output, "new", pack, outside, InPack("a.txt"), sibling, pack));
+			Assert.Contains("Not added: " + outside, output);
+			Assert.Contains("Not added: " + sibling, output);
+			Assert.Contains("Not added: " + pack, output);
+			Run(out string list, "list", pack);
+			Assert.Contains("1 files, 5 bytes", list);
+		}
+
+		[Fact]
+		public void ErrorsGiveAMessageAndANonZeroExit()
+		{
+			Assert.Equal(2, Run(out string output));
+			Assert.Contains("usage", output);
+			Assert.Equal(2, Run(out _, "pack", pack));
+			Assert.Equal(1, Run(out output, "list", pack));
+			Assert.Contains("Cannot load pack", output);
+			Run(out _, "new", pack, InPack("a.txt"));
+			Assert.Equal(1, Run(out output, "remove", pack, "1"));
+			Assert.Contains("No file with that ID", output);
+		}
+	}
+}
