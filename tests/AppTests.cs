@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using app;
 using Xunit;
 
@@ -97,6 +98,45 @@ namespace tests
 			Run(out _, "new", pack, InPack("a.txt"));
 			Assert.Equal(1, Run(out output, "remove", pack, "1"));
 			Assert.Contains("No file with that ID", output);
+		}
+
+		[Fact]
+		public void BothWritersSkipAFileGoneFromDisk()
+		{
+			Pack pk = Pack.NewPack(pack);
+			File.WriteAllText(InPack("gone.txt"), "gone");
+			pk.AddPackRec(InPack("a.txt"), 1, 0, 0, 0);
+			pk.AddPackRec(InPack("gone.txt"), 0, 0, 0, 0);
+			pk.AddPackRec(InPack("sub/b.txt"), 0, 1, 0, 0);
+			File.Delete(InPack("gone.txt"));
+			pk.rWrite();
+			PackBuilder pb = new PackBuilder(pk);
+			pb.WritePack(new FileInfo(InPack("built.vpk")));
+			byte[] written = File.ReadAllBytes(pack);
+			Assert.Equal(written, File.ReadAllBytes(InPack("built.vpk")));
+			Assert.Equal(1f, pb.progress);
+			Pack loaded = Pack.LoadPack(pack);
+			Assert.Equal(2, loaded.PackFiles.Count);
+			PackRec b = (PackRec)loaded.PackFiles[1];
+			Assert.Equal(("sub/b.txt", 8, 5), (b.FilenameRelative, b.fsize, b.fofs));
+			// signature, version and count take 11 bytes, then 266 a record, then the data
+			Assert.Equal("sub file", Encoding.ASCII.GetString(written, 11 + 2 * 266 + b.fofs, b.fsize));
+		}
+
+		[Fact]
+		public void ARejectedPackIsNullAndCanBeWrittenOver()
+		{
+			byte[][] rejected = {
+				new byte[0],
+				new byte[] { 86, 51, 80, 65, 75, 0, 2, 0, 0, 0, 0 },
+				new byte[] { 86, 51, 80, 65, 75, 0, 1, 1, 0, 0, 0 },
+			};
+			foreach(byte[] bytes in rejected)
+			{
+				File.WriteAllBytes(pack, bytes);
+				Assert.Null(Pack.LoadPack(pack));
+				Pack.NewPack(pack).rWrite();
+			}
 		}
 	}
 }

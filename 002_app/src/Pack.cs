@@ -54,14 +54,14 @@ namespace app
 				return null;
 			}
 			pk.FileOnDisk = fi;
-			// This stream is left open on every return that reports an error.
 			FileStream fs = fi.OpenRead();
 			BinaryReader r = new BinaryReader(fs);
 
 			// check header V3PAK\0
 			byte[] header = r.ReadBytes(4 + 2);
-			if(header[0] != 'V' || header[1] != '3' || header[2] != 'P' || header[3] != 'A' || header[4] != 'K' || header[5] != 0)
+			if(header.Length < 6 || header[0] != 'V' || header[1] != '3' || header[2] != 'P' || header[3] != 'A' || header[4] != 'K' || header[5] != 0)
 			{
+				r.Close();
 				Errors.Error("File is not a verge3 packfile");
 				return null;
 			}
@@ -70,6 +70,7 @@ namespace app
 			byte v = r.ReadByte();
 			if(v != 0x01)
 			{
+				r.Close();
 				Errors.Error("File is not the correct version");
 				return null;
 			}
@@ -281,9 +282,9 @@ namespace app
 			byte version = 1;
 			w6.Write(sig);
 			w6.Write(version);
-			w6.Write(PackFiles.Count);
-			// Records whose file is missing are skipped, yet the count already written includes
-			// them, so the table will be shorter than announced.
+			int count = 0;
+			// Records whose file is missing are skipped, so the count is written after the table
+			// is built.
 			foreach(PackRec pr in PackFiles)
 			{
 				FileInfo fi = new FileInfo(pr.Filename);
@@ -301,11 +302,13 @@ namespace app
 					w1.Write(pr.fofs);
 					w1.Write((byte)pr.bExtractable);
 					w1.Write((byte)pr.bOverrides);
+					count++;
 				}
 			}
 			w1.Close();
 			w5.Close();
 			
+			w6.Write(count);
 			w6.Write(EncryptHeader(m1.ToArray()));
 			w6.Write(m5.ToArray());
 			HasChanged = false;

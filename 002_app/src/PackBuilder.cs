@@ -32,7 +32,6 @@ namespace app
 			BinaryWriter w6 = new BinaryWriter(fsNew);
 			w6.Write(signature);
 			w6.Write(version);
-			w6.Write(pack.PackFiles.Count);
 			int cont = 0, ofs = 0, totalBytes = 0;
 			foreach(PackRec pr in pack.PackFiles)
 			{
@@ -54,17 +53,17 @@ namespace app
 				}
 			}
 			w1.Close();
+			w6.Write(cont);
 			w6.Write(pack.EncryptHeader(ms1.ToArray()));
 			int bWritten = 0;
-			// Stops at the first missing file, leaving the stream open and a partial archive on
-			// disk.
+			// Skips a missing file, as the table loop does.
 			for(int x = 0; x < pack.PackFiles.Count; x++)
 			{
 				PackRec pr = (PackRec)pack.PackFiles[x];
 				FileInfo fi = new FileInfo(pr.Filename);
 				if(!fi.Exists)
 				{
-					return;
+					continue;
 				}
 				FileStream fs = fi.OpenRead();
 				BinaryReader r = new BinaryReader(fs);
