@@ -110,6 +110,8 @@ namespace tests
 			pk.AddPackRec(InPack("sub/b.txt"), 0, 1, 0, 0);
 			File.Delete(InPack("gone.txt"));
 			pk.rWrite();
+			// a source file still open from the write would refuse this
+			File.Open(InPack("a.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 			PackBuilder pb = new PackBuilder(pk);
 			pb.WritePack(new FileInfo(InPack("built.vpk")));
 			byte[] written = File.ReadAllBytes(pack);
@@ -128,6 +130,7 @@ namespace tests
 		{
 			byte[][] rejected = {
 				new byte[0],
+				new byte[] { 86, 51, 80, 65, 75, 0, 1 },
 				new byte[] { 86, 51, 80, 65, 75, 0, 2, 0, 0, 0, 0 },
 				new byte[] { 86, 51, 80, 65, 75, 0, 1, 1, 0, 0, 0 },
 			};

@@ -57,9 +57,9 @@ namespace app
 			FileStream fs = fi.OpenRead();
 			BinaryReader r = new BinaryReader(fs);
 
-			// check header V3PAK\0
+			// check header V3PAK\0; with the version byte and the count it takes 11 bytes
 			byte[] header = r.ReadBytes(4 + 2);
-			if(header.Length < 6 || header[0] != 'V' || header[1] != '3' || header[2] != 'P' || header[3] != 'A' || header[4] != 'K' || header[5] != 0)
+			if(fs.Length < 11 || header[0] != 'V' || header[1] != '3' || header[2] != 'P' || header[3] != 'A' || header[4] != 'K' || header[5] != 0)
 			{
 				r.Close();
 				Errors.Error("File is not a verge3 packfile");
@@ -297,6 +297,7 @@ namespace app
 					FileStream fs = fi.OpenRead();
 					BinaryReader r = new BinaryReader(fs);
 					w5.Write(r.ReadBytes(pr.fsize));
+					r.Close();
 					w1.Write(pr.FilenamePadded);
 					w1.Write(pr.fsize);
 					w1.Write(pr.fofs);
