@@ -272,16 +272,16 @@ namespace app
 
 		public byte[] rBuildPack()
 		{
-			MemoryStream m1 = new MemoryStream();
-			BinaryWriter w1 = new BinaryWriter(m1);
-			MemoryStream m5 = new MemoryStream();
-			BinaryWriter w5 = new BinaryWriter(m5);
-			MemoryStream m6 = new MemoryStream();
-			BinaryWriter w6 = new BinaryWriter(m6);
+			MemoryStream mTable = new MemoryStream();
+			BinaryWriter wTable = new BinaryWriter(mTable);
+			MemoryStream mData = new MemoryStream();
+			BinaryWriter wData = new BinaryWriter(mData);
+			MemoryStream mPack = new MemoryStream();
+			BinaryWriter wPack = new BinaryWriter(mPack);
 			byte[] sig = { 86, 51, 80, 65, 75, 0 };
 			byte version = 1;
-			w6.Write(sig);
-			w6.Write(version);
+			wPack.Write(sig);
+			wPack.Write(version);
 			int count = 0;
 			// Records whose file is missing are skipped, so the count is written after the table
 			// is built.
@@ -293,27 +293,27 @@ namespace app
 					pr.fsize = (int)fi.Length;
 					// Offsets count from the start of the data block, not from the start of the
 					// archive.
-					pr.fofs = (int)m5.Length;
+					pr.fofs = (int)mData.Length;
 					FileStream fs = fi.OpenRead();
 					BinaryReader r = new BinaryReader(fs);
-					w5.Write(r.ReadBytes(pr.fsize));
+					wData.Write(r.ReadBytes(pr.fsize));
 					r.Close();
-					w1.Write(pr.FilenamePadded);
-					w1.Write(pr.fsize);
-					w1.Write(pr.fofs);
-					w1.Write((byte)pr.bExtractable);
-					w1.Write((byte)pr.bOverrides);
+					wTable.Write(pr.FilenamePadded);
+					wTable.Write(pr.fsize);
+					wTable.Write(pr.fofs);
+					wTable.Write((byte)pr.bExtractable);
+					wTable.Write((byte)pr.bOverrides);
 					count++;
 				}
 			}
-			w1.Close();
-			w5.Close();
+			wTable.Close();
+			wData.Close();
 			
-			w6.Write(count);
-			w6.Write(EncryptHeader(m1.ToArray()));
-			w6.Write(m5.ToArray());
+			wPack.Write(count);
+			wPack.Write(EncryptHeader(mTable.ToArray()));
+			wPack.Write(mData.ToArray());
 			HasChanged = false;
-			return m6.ToArray();
+			return mPack.ToArray();
 		}
     }
 }

@@ -2,8 +2,8 @@ using System;
 using System.Threading;
 using System.IO;
 
-namespace app 
-	{
+namespace app
+{
 	/// <summary>
 	/// PackBuilder does threaded writing of packfiles
 	/// </summary>
@@ -26,13 +26,13 @@ namespace app
 		/// </summary>
 		public void WritePack(FileInfo _fi)
 		{
-			MemoryStream ms1 = new MemoryStream();
-			BinaryWriter w1 = new BinaryWriter(ms1);
+			MemoryStream mTable = new MemoryStream();
+			BinaryWriter wTable = new BinaryWriter(mTable);
 			FileStream fsNew = _fi.Create();
-			BinaryWriter w6 = new BinaryWriter(fsNew);
-			w6.Write(signature);
-			w6.Write(version);
-			int cont = 0, ofs = 0, totalBytes = 0;
+			BinaryWriter wPack = new BinaryWriter(fsNew);
+			wPack.Write(signature);
+			wPack.Write(version);
+			int count = 0, ofs = 0, totalBytes = 0;
 			foreach(PackRec pr in pack.PackFiles)
 			{
 				FileInfo fi = new FileInfo(pr.Filename);
@@ -42,19 +42,19 @@ namespace app
 					// be cut to this size.
 					pr.fsize = (int)fi.Length;
 					pr.fofs = ofs;
-					w1.Write(pr.FilenamePadded);
-					w1.Write(pr.fsize);
-					w1.Write(pr.fofs);
-					w1.Write((byte)pr.bExtractable);
-					w1.Write((byte)pr.bOverrides);
-					cont++;
+					wTable.Write(pr.FilenamePadded);
+					wTable.Write(pr.fsize);
+					wTable.Write(pr.fofs);
+					wTable.Write((byte)pr.bExtractable);
+					wTable.Write((byte)pr.bOverrides);
+					count++;
 					ofs += pr.fsize;
 					totalBytes += pr.fsize;
 				}
 			}
-			w1.Close();
-			w6.Write(cont);
-			w6.Write(pack.EncryptHeader(ms1.ToArray()));
+			wTable.Close();
+			wPack.Write(count);
+			wPack.Write(pack.EncryptHeader(mTable.ToArray()));
 			int bWritten = 0;
 			// Skips a missing file, as the table loop does.
 			for(int x = 0; x < pack.PackFiles.Count; x++)
@@ -72,13 +72,13 @@ namespace app
 				{
 					if(tbRead > _READSIZE)
 					{
-						w6.Write(r.ReadBytes(_READSIZE));
+						wPack.Write(r.ReadBytes(_READSIZE));
 						tbRead -= _READSIZE;
 						bWritten += _READSIZE;
 					}
 					else
 					{
-						w6.Write(r.ReadBytes(tbRead));
+						wPack.Write(r.ReadBytes(tbRead));
 						bWritten += tbRead;
 						tbRead = 0;
 					}
@@ -91,7 +91,7 @@ namespace app
 				r.Close();
 				Thread.Sleep(0);
 			}
-			w6.Close();
+			wPack.Close();
 			pack.HasChanged = false;
 		}
 	}
