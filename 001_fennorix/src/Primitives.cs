@@ -128,9 +128,9 @@ namespace fennorix {
 				int w = Math.Max(x0, x1);
 				// Integer halving: a 0..5 box gives radius 2 centred at 2, so odd widths lose a
 				// column.
-				w = (int)((w - x) / 2);
+				w = (w - x) / 2;
 				int x2 = w + x;
-				h = (int)((h - y) / 2);
+				h = (h - y) / 2;
 				int y2 = h + y;
 				a = w;
 				b = h;
@@ -139,8 +139,8 @@ namespace fennorix {
 				int thr = a2 * 4;
 				// A zero radius on either axis draws nothing, even for a one-pixel line box.
 				if ((a != 0 && b != 0)) {
-					yt = (int)(b2 * 2 + (1 - b * 2) * a2);
-					tmp = (int)(a2 * b);
+					yt = b2 * 2 + (1 - b * 2) * a2;
+					tmp = a2 * b;
 					if (tmp >= 0) {
 						int px = x2, nx = x2, py = y2 + b, ny = y2 - b;
 						int dyt = (1 - b) * thr, dxt = b2 * 6;
@@ -166,8 +166,8 @@ namespace fennorix {
 					// Second pass walks from the side extremes so steep parts of the curve get no
 					// gaps.
 					yy = b2 << 2;
-					xt = (int)(a2 * 2 + (1 - a * 2) * b2);
-					tmp = (int)(b2 * a);
+					xt = a2 * 2 + (1 - a * 2) * b2;
+					tmp = b2 * a;
 					if (tmp >= 0) {
 						int px = x2 + a, nx = x2 - a, py = y2, ny = y2;
 						int dxt = (1 - a) * yy, dyt = a2 * 6;
